@@ -373,13 +373,13 @@ public class ArcadeGenerator : MonoBehaviour {
 			}
 			if(isCompleted) {
 				isCompleted = false;
-				for (int i = 1; i <= (int) (stageSize.x * stageSize.y); i+= (int) stageSize.y) {
+				for (int i = 1; i <= (int) (stageSize.x * stageSize.y); i+= (int) stageSize.x) {
 					if(fullChallenge.Contains(i)) { isCompleted = true; break; }
 				}
 			}
 			if(isCompleted) {
 				isCompleted = false;
-				for (int i = (int) (stageSize.x); i <= (int) (stageSize.x * stageSize.y); i+= (int) stageSize.y) {
+				for (int i = (int) (stageSize.x); i <= (int) (stageSize.x * stageSize.y); i+= (int) stageSize.x) {
 					if(fullChallenge.Contains(i)) { isCompleted = true; break; }
 				}
 			}
@@ -667,21 +667,21 @@ public class ArcadeGenerator : MonoBehaviour {
 			if(isCompleted) {
 				// linear last rows
 				isCompleted = false;
-				for (int i = (int) (stageSize.x * stageSize.y); i > (int) ((stageSize.x - 1 ) * stageSize.y); i--) {
+				for (int i = (int) (stageSize.x * stageSize.y); i > (int) (stageSize.x * (stageSize.y - 1 )); i--) {
 					if(fullChallenge.Contains(i)) { isCompleted = true; break; }
 				}
 			}
 			if(isCompleted) {
 				// linear first columns
 				isCompleted = false;
-				for (int i = 1; i <= (int) (stageSize.x * stageSize.y); i+= (int) stageSize.y) {
+				for (int i = 1; i <= (int) (stageSize.x * stageSize.y); i+= (int) stageSize.x) {
 					if(fullChallenge.Contains(i)) { isCompleted = true; break; }
 				}
 			}
 			if(isCompleted) {
 				// linear last columns
 				isCompleted = false;
-				for (int i = (int) (stageSize.x); i <= (int) (stageSize.x * stageSize.y); i+= (int) stageSize.y) {
+				for (int i = (int) (stageSize.x); i <= (int) (stageSize.x * stageSize.y); i+= (int) stageSize.x) {
 					if(fullChallenge.Contains(i)) { isCompleted = true; break; }
 				}
 			}

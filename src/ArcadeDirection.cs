@@ -1,0 +1,10 @@
+public enum ArcadeDirection {
+	Top,
+	Bottom,
+	Left,
+	Right,
+	TopLeft,
+	TopRight,
+	BottomLeft,
+	BottomRight
+}

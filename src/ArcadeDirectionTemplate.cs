@@ -1,0 +1,5 @@
+public class ArcadeDirectionTemplate {
+	public ArcadeDirection direction;
+	public string color;
+	public ArcadeTemplate owner;
+}

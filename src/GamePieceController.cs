@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GamePieceController : MonoBehaviour {
+	public int badge;
+	public OutlineController Outline;
+}

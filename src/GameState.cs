@@ -1,0 +1,4 @@
+public enum GameState {
+	PRE_GAME,
+	IN_GAME
+}
