@@ -44,18 +44,12 @@ public static class ArcadeScene {
 		helper.SubDummyLinePanel2 = Child("SubDummyLinePanel2", helper.DummyLinePanel);
 		helper.SubCheckerPanel = Child("SubCheckerPanel", helper.CheckerPanel);
 		helper.SubCheckerPanel2 = Child("SubCheckerPanel2", helper.CheckerPanel);
-		helper.White1Pos = Add<TweenPosition>("White1");
-		helper.White1Rot = helper.White1Pos.gameObject.AddComponent<TweenRotation>();
-		helper.White2Pos = Add<TweenPosition>("White2");
-		helper.White2Rot = helper.White2Pos.gameObject.AddComponent<TweenRotation>();
-		helper.Grey1Pos = Add<TweenPosition>("Grey1");
-		helper.Grey1Rot = helper.Grey1Pos.gameObject.AddComponent<TweenRotation>();
-		helper.Grey2Pos = Add<TweenPosition>("Grey2");
-		helper.Grey2Rot = helper.Grey2Pos.gameObject.AddComponent<TweenRotation>();
-		helper.Black1Pos = Add<TweenPosition>("Black1");
-		helper.Black1Rot = helper.Black1Pos.gameObject.AddComponent<TweenRotation>();
-		helper.Black2Pos = Add<TweenPosition>("Black2");
-		helper.Black2Rot = helper.Black2Pos.gameObject.AddComponent<TweenRotation>();
+		helper.White1Pos = Card("White1", out helper.White1Rot);
+		helper.White2Pos = Card("White2", out helper.White2Rot);
+		helper.Grey1Pos = Card("Grey1", out helper.Grey1Rot);
+		helper.Grey2Pos = Card("Grey2", out helper.Grey2Rot);
+		helper.Black1Pos = Card("Black1", out helper.Black1Rot);
+		helper.Black2Pos = Card("Black2", out helper.Black2Rot);
 		helper.cameraTween = Add<TweenPosition>("Camera");
 		helper.cameraTween.enabled = false;
 		helper.timeExtender = Add<TimeExtenderController>("TimeExtender");
@@ -84,6 +78,12 @@ public static class ArcadeScene {
 	
 	static T Add<T>(string name) where T : Component, new() {
 		return new GameObject(name).AddComponent<T>();
+	}
+	
+	static TweenPosition Card(string name, out TweenRotation rotation) {
+		TweenPosition position = Add<TweenPosition>(name);
+		rotation = position.gameObject.AddComponent<TweenRotation>();
+		return position;
 	}
 	
 	static Transform Child(string name, Transform parent) {

@@ -21,7 +21,15 @@ public static class Program {
 		Console.WriteLine("Stage " + stage.stage + ": " + stage.stageSize.x + "x" + stage.stageSize.y + ", " + helper.gameState);
 		Console.WriteLine("Challenge: " + stage.stageChallenge);
 		Console.WriteLine("Colours:   " + stage.stageColor);
-		Console.WriteLine("Pieces on board 0: " + helper.SubPiecePanel.childCount);
+		Console.WriteLine("Pieces on board 0, row by row:");
+		string[] rows = new string[(int) stage.stageSize.y];
+		for (int i = 0; i < helper.SubPiecePanel.childCount; i++) {
+			Transform piece = helper.SubPiecePanel.GetChild(i);
+			rows[(int) (-piece.localPosition.y / GameStageController.PIECE_SPACING)] += " " + piece.gameObject.GetComponent<GamePieceController>().badge;
+		}
+		foreach (string row in rows)
+			Console.WriteLine(" " + row);
+		Console.WriteLine("Lines on board 0:");
 		for (int i = 0; i < helper.SubDummyLinePanel.childCount; i++)
 			Console.WriteLine("  " + helper.SubDummyLinePanel.GetChild(i).name);
 		StageListController[] lists = ArcadeGenerator.Instance.stage;

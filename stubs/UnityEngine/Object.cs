@@ -45,7 +45,7 @@ namespace UnityEngine {
 	public class GameObject : Object {
 		internal List<Component> components = new List<Component>();
 		public Transform transform;
-		public bool activeSelf = true;
+		public bool activeSelf { get; private set; } = true;
 
 		public GameObject(string name) {
 			this.name = name;
