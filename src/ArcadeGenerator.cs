@@ -619,11 +619,11 @@ public class ArcadeGenerator : MonoBehaviour {
 		Random.seed = Random.Range(0, 10000);
 		if(Random.Range(0,100) < chance) {
 			packPiece[0] = 0;
-			packPiece[1] = Random.Range(4, Mathf.CeilToInt((float)( pieceCount * 2 / 3)) );
+			packPiece[1] = Random.Range(4, Mathf.CeilToInt((float) pieceCount * 2 / 3) );
 			packPiece[2] = pieceCount - packPiece[1];
 		} else {
-			packPiece[0] = Random.Range(4, Mathf.CeilToInt((float)( pieceCount * 1 / 2)) );
-			packPiece[1] = Random.Range(3, Mathf.CeilToInt((float)( (pieceCount - packPiece[0]) * 1 / 2)) );
+			packPiece[0] = Random.Range(4, Mathf.CeilToInt((float) pieceCount * 1 / 2) );
+			packPiece[1] = Random.Range(3, Mathf.CeilToInt((float) (pieceCount - packPiece[0]) * 1 / 2) );
 			packPiece[2] = pieceCount - packPiece[0] - packPiece[1];
 		}
 		int[] tempPack = new int[3];
@@ -795,7 +795,7 @@ public class ArcadeGenerator : MonoBehaviour {
 	
 	public string JoinChallenge(List<int> data) {
 		string tempChallenge = string.Empty;
-		if(data.Count >= 2) {
+		if(data.Count >= 1) {
 			for (int i = 0; i < data.Count - 1; i++) {
 				tempChallenge += data[i] + "#";
 			}

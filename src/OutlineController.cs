@@ -32,12 +32,14 @@ public class OutlineController : MonoBehaviour {
 	public void activate (bool toggle)
 	{
 		alpha.enabled = toggle;
-		// Rewind first so each call replays from the start.
+		// Rewind first so each call that switches it on replays from the start.
 		alpha.ResetToBeginning();
-		alpha.PlayForward();
+		if (toggle)
+			alpha.PlayForward();
 		
 		scale.enabled = toggle;
 		scale.ResetToBeginning();
-		scale.PlayForward();
+		if (toggle)
+			scale.PlayForward();
 	}
 }

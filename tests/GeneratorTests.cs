@@ -48,7 +48,7 @@ public class GeneratorTests {
 		Scene.Load();
 		ArcadeGenerator generator = ArcadeGenerator.Instance;
 		Assert.Equal("3#7#8", generator.JoinChallenge(new List<int> { 3, 7, 8 }));
-		Assert.Equal("", generator.JoinChallenge(new List<int> { 3 }));
+		Assert.Equal("3", generator.JoinChallenge(new List<int> { 3 }));
 		Assert.Equal("orange#orange#orange", generator.JoinColor(3, 1));
 		generator.prepare = new PreparationTemplate[] {
 			new PreparationTemplate { challenge = new List<int> { 1, 2 } },

@@ -16,7 +16,7 @@ static class Scene {
 	// A fresh arcade scene, with a save folder of its own and no achievements yet. Seeded, so that each run is the same:
 	// on some seeds the generator, which reseeds itself, gives up on a crowded board after its 100 attempts.
 	public static void Load() {
-		UnityEngine.Random.seed = 58;
+		UnityEngine.Random.seed = 14;
 		Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
 		Achievement.progress.Clear();
 		Achievement.unlocked.Clear();

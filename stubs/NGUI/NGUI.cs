@@ -21,10 +21,12 @@ public class UITweener : MonoBehaviour {
 
 	public void PlayForward() {
 		forward = true;
+		enabled = true;
 	}
 
 	public void PlayReverse() {
 		forward = false;
+		enabled = true;
 	}
 
 	public void ResetToBeginning() {
