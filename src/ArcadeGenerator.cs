@@ -407,12 +407,12 @@ public class ArcadeGenerator : MonoBehaviour {
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Bottom });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.BottomRight });
 					} else if(i == stageSize.y) {
-						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { });
+						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Top });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.TopRight });
 					} else {
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Bottom });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.BottomRight });
-						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { });
+						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Top });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.TopRight });
 					}
 				} else if(j == (int) stageSize.x) {
@@ -421,12 +421,12 @@ public class ArcadeGenerator : MonoBehaviour {
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Bottom });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.BottomLeft });
 					} else if(i == stageSize.y) {
-						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { });
+						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Top });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.TopLeft });
 					} else {
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Bottom });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.BottomLeft });
-						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { });
+						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Top });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.TopLeft });
 					}
 				} else {
@@ -437,14 +437,14 @@ public class ArcadeGenerator : MonoBehaviour {
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.BottomRight });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.BottomLeft });
 					} else if(i == stageSize.y) {
-						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { });
+						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Top });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.TopRight });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.TopLeft });
 					} else {
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Bottom });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.BottomRight });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.BottomLeft });
-						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { });
+						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Top });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.TopRight });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.TopLeft });
 					}
@@ -708,12 +708,12 @@ public class ArcadeGenerator : MonoBehaviour {
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Bottom });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.BottomRight });
 					} else if(i == stageSize.y) {
-						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { });
+						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Top });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.TopRight });
 					} else {
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Bottom });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.BottomRight });
-						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { });
+						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Top });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.TopRight });
 					}
 				} else if(j == (int) stageSize.x) {
@@ -722,12 +722,12 @@ public class ArcadeGenerator : MonoBehaviour {
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Bottom });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.BottomLeft });
 					} else if(i == stageSize.y) {
-						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { });
+						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Top });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.TopLeft });
 					} else {
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Bottom });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.BottomLeft });
-						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { });
+						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Top });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.TopLeft });
 					}
 				} else {
@@ -738,14 +738,14 @@ public class ArcadeGenerator : MonoBehaviour {
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.BottomRight });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.BottomLeft });
 					} else if(i == stageSize.y) {
-						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { });
+						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Top });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.TopRight });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.TopLeft });
 					} else {
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Bottom });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.BottomRight });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.BottomLeft });
-						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { });
+						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.Top });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.TopRight });
 						tempArcade.availableMovement.Add( new ArcadeDirectionTemplate { direction = ArcadeDirection.TopLeft });
 					}
