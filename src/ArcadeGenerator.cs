@@ -532,7 +532,6 @@ public class ArcadeGenerator : MonoBehaviour {
 	}
 	
 	public void ReduceDifficulty() {
-		int temp = currentDifficulty;
 		if(frenzyPieceCount < 40)
 			currentDifficulty = Mathf.Clamp(currentDifficulty - 0, 10, 24);		
 		else if(frenzyPieceCount < 65)
@@ -589,8 +588,7 @@ public class ArcadeGenerator : MonoBehaviour {
 				int tempDifficulty = difficulty > 100 ? difficulty - 100 : difficulty;
 				pieceCount = Random.Range(tempDifficulty, Mathf.Clamp(tempDifficulty + 3, tempDifficulty + 1, 20));
 				diff = (tempDifficulty - 16) * 10;
-				int nextProbabilty = Random.Range(0,100);
-				if(nextProbabilty < diff || userMixedBoard) {
+				if(Random.Range(0,100) < diff || userMixedBoard) {
 					stageSize = BoardGrid[2];
 				} else {
 					stageSize = BoardGrid[3];
