@@ -1030,7 +1030,7 @@ public class ArcadeGenerator : MonoBehaviour {
 		
 		GameStageController.Instance.LoadStage(Instance.total);
 		GameStageController.Instance.currentStageTimes = 0.0f;
-		GameStageController.Instance.stageTime = 60;
+		GameStageController.Instance.stageTime = ARCADE_GAME_TIME;
 		GameObjectHelper.Instance.HomeArcade.SetActive(false);
 		GameObjectHelper.Instance.Invoke("tweenCam", 0.55f);
 		
