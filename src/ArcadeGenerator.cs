@@ -149,10 +149,10 @@ public class ArcadeGenerator : MonoBehaviour {
 				if(!GameObjectHelper.Instance.sound.mute) {
 					GameObjectHelper.Instance.sound.PlayOneShot(GameObjectHelper.Instance.challengeSound);
 				}
-				GameObject temp2 = Instantiate(GameObjectHelper.Instance.ChallengeFlare, Vector3.zero, Quaternion.identity) as GameObject;
-				temp2.transform.parent = GameObjectHelper.Instance.PerfectGreatCoolContainer;
-				temp2.transform.localPosition = new Vector3(0.0f, 650.0f, 0.0f);
-				Destroy(temp2, 1.0f);
+				GameObject flare = Instantiate(GameObjectHelper.Instance.ChallengeFlare, Vector3.zero, Quaternion.identity) as GameObject;
+				flare.transform.parent = GameObjectHelper.Instance.PerfectGreatCoolContainer;
+				flare.transform.localPosition = new Vector3(0.0f, 650.0f, 0.0f);
+				Destroy(flare, 1.0f);
 				GameObjectHelper.Instance.showChallengeAlpha(true);
 			} else {
 				mult = 1;
@@ -164,10 +164,10 @@ public class ArcadeGenerator : MonoBehaviour {
 				if(!GameObjectHelper.Instance.sound.mute) {
 					GameObjectHelper.Instance.sound.PlayOneShot(GameObjectHelper.Instance.challengeSound);
 				}
-				GameObject temp2 = Instantiate(GameObjectHelper.Instance.ChallengeFlare, Vector3.zero, Quaternion.identity) as GameObject;
-				temp2.transform.parent = GameObjectHelper.Instance.PerfectGreatCoolContainer;
-				temp2.transform.localPosition = new Vector3(0.0f, 650.0f, 0.0f);
-				Destroy(temp2, 1.0f);
+				GameObject flare = Instantiate(GameObjectHelper.Instance.ChallengeFlare, Vector3.zero, Quaternion.identity) as GameObject;
+				flare.transform.parent = GameObjectHelper.Instance.PerfectGreatCoolContainer;
+				flare.transform.localPosition = new Vector3(0.0f, 650.0f, 0.0f);
+				Destroy(flare, 1.0f);
 				GameObjectHelper.Instance.showChallengeAlpha(true);
 			} else {
 				mult = 1;
@@ -543,9 +543,9 @@ public class ArcadeGenerator : MonoBehaviour {
 	}
 	
 	private void DifficultyMapper() {
-		bool userMixedBoard = false;
+		bool useMixedBoard = false;
 		if(difficulty > 100)
-			userMixedBoard = true;
+			useMixedBoard = true;
 		int chance = Mathf.Clamp(160 - ( difficulty * 10 ), 0, 100);
 		int pieceCount = 0;
 		int diff = 0;
@@ -570,7 +570,7 @@ public class ArcadeGenerator : MonoBehaviour {
 				int tempDifficulty = difficulty > 100 ? difficulty - 100 : difficulty;
 				pieceCount = Random.Range(tempDifficulty, Mathf.Clamp(tempDifficulty + 2, tempDifficulty + 1, 12));
 				diff = (tempDifficulty - 9) * 10;
-				if(Random.Range(0,100) < diff || userMixedBoard) {
+				if(Random.Range(0,100) < diff || useMixedBoard) {
 					stageSize = BoardGrid[0];
 				} else {
 					stageSize = BoardGrid[1];
@@ -579,7 +579,7 @@ public class ArcadeGenerator : MonoBehaviour {
 				int tempDifficulty = difficulty > 100 ? difficulty - 100 : difficulty;
 				pieceCount = Random.Range(tempDifficulty, Mathf.Clamp(tempDifficulty + 2, tempDifficulty + 1, 16));
 				diff = (tempDifficulty - 12) * 10;
-				if(Random.Range(0,100) < diff || userMixedBoard) {
+				if(Random.Range(0,100) < diff || useMixedBoard) {
 					stageSize = BoardGrid[1];
 				} else {
 					stageSize = BoardGrid[2];
@@ -588,7 +588,7 @@ public class ArcadeGenerator : MonoBehaviour {
 				int tempDifficulty = difficulty > 100 ? difficulty - 100 : difficulty;
 				pieceCount = Random.Range(tempDifficulty, Mathf.Clamp(tempDifficulty + 3, tempDifficulty + 1, 20));
 				diff = (tempDifficulty - 16) * 10;
-				if(Random.Range(0,100) < diff || userMixedBoard) {
+				if(Random.Range(0,100) < diff || useMixedBoard) {
 					stageSize = BoardGrid[2];
 				} else {
 					stageSize = BoardGrid[3];
@@ -597,7 +597,7 @@ public class ArcadeGenerator : MonoBehaviour {
 				int tempDifficulty = difficulty > 100 ? difficulty - 100 : difficulty;
 				pieceCount = Random.Range(tempDifficulty, Mathf.Clamp(tempDifficulty + 3, tempDifficulty + 1, 25));
 				diff = (tempDifficulty - 20) * 10;
-				if(Random.Range(0,100) < diff || userMixedBoard) {
+				if(Random.Range(0,100) < diff || useMixedBoard) {
 					stageSize = BoardGrid[3];
 				} else {
 					stageSize = BoardGrid[4];
